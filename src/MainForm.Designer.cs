@@ -46,6 +46,7 @@ namespace ZenneVio.KidCool.MiddleWare
             this.notifyIconMiddle.BalloonTipIcon = System.Windows.Forms.ToolTipIcon.Info;
             this.notifyIconMiddle.ContextMenuStrip = this.contextMenuStripMiddle;
             this.notifyIconMiddle.Text = "Kid Tough Digital Video Camera MiddleWare";
+            this.notifyIconMiddle.Visible = true;
             // 
             // contextMenuStripMiddle
             // 

@@ -11,6 +11,8 @@ using System.Security.AccessControl;
 using System.Reflection;
 using System.Drawing;
 using ZenneVio.KidCool.MiddleWare.Resources;
+using ZenneVio.KidCool.Utils.SoftHardwareUpdate;
+using HttpDownload = ZenneVio.KidCool.Utils.HttpDownload;
 using Common = ZenneVio.KidCool.ImageLib.Common;
 using Trace = ZenneVio.KidCool.Utils.Trace;
 
@@ -36,6 +38,7 @@ namespace ZenneVio.KidCool.MiddleWare
         public MainForm()
         {
             InitializeComponent();
+            GetResources();
             notifyIconMiddle.Icon = ZenneVio.KidCool.MiddleWare.Properties.Resources.background;
             _driverDetector = DigitalCameraDevice.Instance;
             _driverDetector.DevicePlugin +=
@@ -57,6 +60,8 @@ namespace ZenneVio.KidCool.MiddleWare
         public MainForm(bool startUpdate)
         {
             InitializeComponent();
+            GetResources();
+            notifyIconMiddle.Icon = ZenneVio.KidCool.MiddleWare.Properties.Resources.background;
             _driverDetector = new DigitalCameraDevice();
             _driverDetector.DevicePlugin +=
                 new DigitalCameraDevice.DeviceEventHandler(_driverDetector_DevicePlugin);
@@ -312,6 +317,7 @@ namespace ZenneVio.KidCool.MiddleWare
                             XmlNode versionNode = doc.SelectSingleNode("//Update");
                             Common.NewFWVer = versionNode.Attributes["NewVersion"].Value;
                             firmwareDownloadLink = versionNode.Attributes["URL"].Value;
+                            firmwareVersion = versionNode.Attributes["Checksum"].Value;
 
                         }
                         catch
@@ -347,6 +353,7 @@ namespace ZenneVio.KidCool.MiddleWare
                     doc.LoadXml("<?xml version=\"1.0\" encoding=\"utf-8\"?>" + result2);
                     XmlNode versionNode = doc.SelectSingleNode("//Update");
                     softDownloadLink = versionNode.Attributes["URL"].Value;
+                    softVersion = versionNode.Attributes["Checksum"].Value;
 
                 }
                 catch
@@ -391,7 +398,7 @@ namespace ZenneVio.KidCool.MiddleWare
                     {
                         this.Hide();
                     }
-                    if (up.UpdateCode == SoftHardwareUpdate.UpdateCode.OnlyFirmwareUpdateSuccessful)
+                    if (up.UpdateCode == UpdateCode.Success)
                     {
                         FrmDialog dia = new FrmDialog(Strings.notifyIconMiddleText,
                      Strings.UpdateFirmwareSuccessfully, ZenneVio.KidCool.Utils.Common.MyDialogType.One);

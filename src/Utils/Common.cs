@@ -1,0 +1,8 @@
+namespace ZenneVio.KidCool.Utils.Common
+{
+    public enum MyDialogType
+    {
+        One,
+        Two
+    }
+}
