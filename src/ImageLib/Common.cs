@@ -35,12 +35,11 @@ namespace ZenneVio.KidCool.ImageLib
         }
 
         /// <summary>
-        /// The connected camera's firmware version from its SQFWVER.txt ("SQFWVER.1.01" gives "1.01");
+        /// The firmware version in SQFWVER.txt of the camera at DevicePath ("SQFWVER.1.01" gives "1.01");
         /// "" without a camera or file.
         /// </summary>
         public static string GetFWVersionInfo()
         {
-            GetImportDrives();
             string path = Path.Combine(DevicePath, "SQFWVER.txt");
             if (DevicePath == string.Empty || !File.Exists(path))
             {
