@@ -60,11 +60,9 @@ namespace ZenneVio.KidCool.MiddleWare.Tests
             }
         }
 
-        public string AddSoftware(string name)
+        public void AddSoftware(string name)
         {
-            string path = Path.Combine(Packages("Software"), name);
-            File.WriteAllText(path, name);
-            return path;
+            File.WriteAllText(Path.Combine(Packages("Software"), name), name);
         }
 
         private string Packages(string type)
