@@ -423,11 +423,11 @@ namespace ZenneVio.KidCool.MiddleWare
             if (!string.IsNullOrEmpty(swLink))
             {
                 fdlg = new FrmDialog(Strings.notifyIconMiddleText,
-                   e.ToString(), ZenneVio.KidCool.Utils.Common.MyDialogType.One);
+                   e.Data, ZenneVio.KidCool.Utils.Common.MyDialogType.One);
             }
             else
             {
-                fdlg = new FrmDialog(Strings.notifyIconMiddleTextFW, e.ToString(), ZenneVio.KidCool.Utils.Common.MyDialogType.One);
+                fdlg = new FrmDialog(Strings.notifyIconMiddleTextFW, e.Data, ZenneVio.KidCool.Utils.Common.MyDialogType.One);
             }
 
             fdlg.ShowDialog(this);
