@@ -190,7 +190,7 @@ namespace ZenneVio.KidCool.MiddleWare
                     File.Move(fw_file_path, fwPath);
                 }
                 labInfo.Text = Resources.Strings.UpdateFirmwareSuccessfully;
-                TraceMiddleware.Information("Update firmware successfully.");
+                Trace.Information("Update firmware successfully.");
                 System.Threading.Thread.Sleep(1000);
                 code = UpdateCode.Success;
             }

@@ -34,15 +34,4 @@ namespace ZenneVio.KidCool.Utils
             }
         }
     }
-
-    /// <summary>
-    /// The middleware's own steps, written to the same log as Trace.
-    /// </summary>
-    public static class TraceMiddleware
-    {
-        public static void Information(string message)
-        {
-            Trace.Information(message);
-        }
-    }
 }
