@@ -170,7 +170,7 @@ namespace ZenneVio.KidCool.MiddleWare
             ResourceCulture rm = new ResourceCulture();
             Strings.Culture = rm.CI;
             checkForUpdatesToolStripMenuItem.Text = Strings.CheckForUpdates;
-            aboutToolStripMenuItem.Text = Strings.SystemRestore;
+            systemRestoreToolStripMenuItem.Text = Strings.SystemRestore;
             exitToolStripMenuItem.Text = Strings.Exit;
             notifyIconMiddle.Text = Strings.notifyIconMiddleText;
         }
@@ -438,7 +438,7 @@ namespace ZenneVio.KidCool.MiddleWare
             HardAndSoftwareUpdate();
         }
 
-        private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
+        private void systemRestoreToolStripMenuItem_Click(object sender, EventArgs e)
         {
             if (updating)
             {

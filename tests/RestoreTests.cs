@@ -18,7 +18,7 @@ namespace ZenneVio.KidCool.MiddleWare.Tests
             StartServer();
             MainForm form = new MainForm(false);
 
-            Click(form, "aboutToolStripMenuItem");
+            Click(form, "systemRestoreToolStripMenuItem");
             Assert.True(Shows(Strings.SystemRestoreSuccessfully));
             Assert.Equal("SQFW_1.03.zip", File.ReadAllText(Camera + "CAM.bin"));
             Assert.Equal("SQFWVER.1.03", File.ReadAllText(Camera + "SQFWVER.txt"));
@@ -26,7 +26,7 @@ namespace ZenneVio.KidCool.MiddleWare.Tests
             StopServer();
             UnmountCamera();
             MountCamera(true);
-            Click(form, "aboutToolStripMenuItem");
+            Click(form, "systemRestoreToolStripMenuItem");
             Assert.Equal("SQFW_1.03.zip", File.ReadAllText(Camera + "CAM.bin"));
             Assert.Equal("SQFWVER.1.03", File.ReadAllText(Camera + "SQFWVER.txt"));
         }
@@ -35,11 +35,11 @@ namespace ZenneVio.KidCool.MiddleWare.Tests
         public void RestoreFailsWithoutCameraOrKeptFirmware()
         {
             MainForm form = new MainForm(false);
-            Click(form, "aboutToolStripMenuItem");
+            Click(form, "systemRestoreToolStripMenuItem");
             Assert.True(Shows(Strings.SystemRestoreNoConnect));
 
             MountCamera(true);
-            Click(form, "aboutToolStripMenuItem");
+            Click(form, "systemRestoreToolStripMenuItem");
             Assert.True(Shows(Strings.SystemRestoreFail));
             Assert.Equal("SQFWVER.1.01", File.ReadAllText(Camera + "SQFWVER.txt"));
         }
