@@ -470,33 +470,33 @@ namespace ZenneVio.KidCool.MiddleWare
                             string fileName = downloadLink.Substring(downloadLink.LastIndexOf('/') + 1);
                             string updateFolderPath = Path.Combine(Folder.GetUpdateFolder(), fileName);
                             HttpDownload.DownloadFile down = new HttpDownload.DownloadFile(downloadLink, updateFolderPath, null);
-                            down.OverrdeFile = true;
+                            down.OverrideFile = true;
                             down.StartSingle();
 
-                            // decompress the file to the streaming folder
-                            string faireplayFolderPath = Path.Combine(Folder.GetUpdateFolder(), @"FwData\");
-                            if (Directory.Exists(faireplayFolderPath))
+                            // decompress the file to the FwData folder
+                            string fwDataFolderPath = Path.Combine(Folder.GetUpdateFolder(), @"FwData\");
+                            if (Directory.Exists(fwDataFolderPath))
                             {
-                                Directory.Delete(faireplayFolderPath, true);
+                                Directory.Delete(fwDataFolderPath, true);
                             }
                             ZipUtil z = new ZipUtil();
                             z.DecompressFile(updateFolderPath,
-                                faireplayFolderPath);// extract
+                                fwDataFolderPath);// extract
 
                             // refresh 
-                            File.Delete(Path.Combine(faireplayFolderPath, "FWVer.txt"));
-                            StreamWriter wr = new StreamWriter(Path.Combine(faireplayFolderPath, "FWVer.txt"));
+                            File.Delete(Path.Combine(fwDataFolderPath, "FWVer.txt"));
+                            StreamWriter wr = new StreamWriter(Path.Combine(fwDataFolderPath, "FWVer.txt"));
                             wr.Write("SQFWVER." + Common.NewFWVer);
                             wr.Close();
                             RestoreFile("SQFWVER." + Common.NewFWVer, RestoreType.Backup);
                         }
                         else
                         {
-                            string faireplayFolderPath = Path.Combine(Folder.GetUpdateFolder(), @"FwData\");
-                            StreamReader sr = new StreamReader(Path.Combine(faireplayFolderPath, "FWVer.txt"));
-                            string oldVerion = sr.ReadToEnd();
+                            string fwDataFolderPath = Path.Combine(Folder.GetUpdateFolder(), @"FwData\");
+                            StreamReader sr = new StreamReader(Path.Combine(fwDataFolderPath, "FWVer.txt"));
+                            string oldVersion = sr.ReadToEnd();
                             sr.Close();
-                            RestoreFile(oldVerion, RestoreType.Default);
+                            RestoreFile(oldVersion, RestoreType.Default);
                         }
                     }
                     catch
@@ -515,21 +515,21 @@ namespace ZenneVio.KidCool.MiddleWare
             updating = false;
         }
 
-        private void RestoreFile(string newVerion, RestoreType restoreType)
+        private void RestoreFile(string newVersion, RestoreType restoreType)
         {
-            // copy bin in streaming folder to cameras root folder
-            string faireplayFolderPath = Path.Combine(Folder.GetUpdateFolder(), @"FwData\");
-            string[] binFile = Directory.GetFiles(faireplayFolderPath, "*.bin");
+            // copy bin in FwData folder to cameras root folder
+            string fwDataFolderPath = Path.Combine(Folder.GetUpdateFolder(), @"FwData\");
+            string[] binFile = Directory.GetFiles(fwDataFolderPath, "*.bin");
             foreach (string fileName in binFile)
             {
                 File.Copy(fileName, Common.DevicePath + Path.GetFileName(fileName), true);
             }
-            // creat newversion file
+            // create the new version file
             {
                 string newFile = Path.Combine(Common.DevicePath, "SQFWVER.txt");
                 File.Delete(newFile);
                 StreamWriter wr = new StreamWriter(newFile);
-                wr.Write(newVerion);
+                wr.Write(newVersion);
                 wr.Close();
                 File.SetAttributes(newFile, FileAttributes.Hidden);
                 notifyIconMiddle.ShowBalloonTip(2000, Strings.notifyIconMiddleText,

@@ -22,7 +22,7 @@ namespace ZenneVio.KidCool.MiddleWare
         private UpdateCode code;
         private string url_sw;
         private string url_fw;
-        private string fireware_checksum;
+        private string firmware_checksum;
         private string software_checksum;
         private bool m_setupNow = false;
         private System.ComponentModel.IContainer components = null;
@@ -44,7 +44,7 @@ namespace ZenneVio.KidCool.MiddleWare
         {
             url_fw = firmwareurl;
             url_sw = softwareurl;
-            fireware_checksum = firmwareChecksum;
+            firmware_checksum = firmwareChecksum;
             software_checksum = softwareChecksum;
             InitializeComponent();
             // Must run before OnLoad, which reads the localized strings to set the title and
@@ -96,7 +96,7 @@ namespace ZenneVio.KidCool.MiddleWare
                 else
                 {
                     df_sw = new DownloadFile(url_sw, sw_file_path, null);
-                    df_sw.OverrdeFile = true;
+                    df_sw.OverrideFile = true;
                     df_sw.Finished += new EventHandler(SwFinished);
                     // Progress and failures are routed to the same handlers the firmware download
                     // uses.
@@ -119,7 +119,7 @@ namespace ZenneVio.KidCool.MiddleWare
             labInfo.Text = Resources.Strings.DownloadingNewFirmwareVersion;
             // Same reuse rule as the installer: a cached package with a matching checksum skips
             // the download.
-            if (File.Exists(fw_file_path) && fireware_checksum == Checksum.GetChecksum(fw_file_path))
+            if (File.Exists(fw_file_path) && firmware_checksum == Checksum.GetChecksum(fw_file_path))
             {
 
                 FwFinished(null, null);
@@ -128,7 +128,7 @@ namespace ZenneVio.KidCool.MiddleWare
             {
 
                 df_fw = new DownloadFile(url_fw, fw_file_path, null);
-                df_fw.OverrdeFile = true;
+                df_fw.OverrideFile = true;
                 df_fw.Finished += new EventHandler(FwFinished);
                 df_fw.DataReceived += new EventHandler<DownLoadEventArgs>(FwDownloadEve);
                 df_fw.ExceptionHandle += new EventHandler(FwExceptionHandle);
@@ -143,7 +143,7 @@ namespace ZenneVio.KidCool.MiddleWare
             {
                 // Checked here as well because this method is also reached after a fresh download,
                 // not only from the cache check.
-                if (fireware_checksum != Checksum.GetChecksum(fw_file_path))
+                if (firmware_checksum != Checksum.GetChecksum(fw_file_path))
                 {
                     throw new InvalidDataException("Checksum mismatch: " + fw_file_path);
                 }

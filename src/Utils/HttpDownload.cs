@@ -32,7 +32,7 @@ namespace ZenneVio.KidCool.Utils.HttpDownload
         /// <summary>
         /// Whether an existing file may be overwritten; when not, downloading over it fails.
         /// </summary>
-        public bool OverrdeFile;
+        public bool OverrideFile;
         public event EventHandler Finished;
         public event EventHandler<DownLoadEventArgs> DataReceived;
         public event EventHandler ExceptionHandle;
@@ -79,7 +79,7 @@ namespace ZenneVio.KidCool.Utils.HttpDownload
             }
             using (WebResponse response = request.GetResponse())
             using (Stream input = response.GetResponseStream())
-            using (FileStream output = new FileStream(m_path, OverrdeFile ? FileMode.Create : FileMode.CreateNew))
+            using (FileStream output = new FileStream(m_path, OverrideFile ? FileMode.Create : FileMode.CreateNew))
             {
                 DownFileInfo info = new DownFileInfo();
                 info.TotalSize = (int)response.ContentLength;
