@@ -294,8 +294,8 @@ namespace ZenneVio.KidCool.MiddleWare
             updating = true;
             string firmwareDownloadLink = string.Empty;
             string softDownloadLink = string.Empty;
-            string softVersion = string.Empty;
-            string firmwareVersion = string.Empty;
+            string softChecksum = string.Empty;
+            string firmwareChecksum = string.Empty;
             Trace.Information(
                 "Common.GetImportDrives().Count:" + Common.GetImportDrives().Count.ToString());
             if (Common.GetImportDrives().Count >= 1)
@@ -317,7 +317,7 @@ namespace ZenneVio.KidCool.MiddleWare
                             XmlNode versionNode = doc.SelectSingleNode("//Update");
                             Common.NewFWVer = versionNode.Attributes["NewVersion"].Value;
                             firmwareDownloadLink = versionNode.Attributes["URL"].Value;
-                            firmwareVersion = versionNode.Attributes["Checksum"].Value;
+                            firmwareChecksum = versionNode.Attributes["Checksum"].Value;
 
                         }
                         catch
@@ -342,7 +342,7 @@ namespace ZenneVio.KidCool.MiddleWare
             #region Update Software
             string version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             isNetAccessible = false;
-            string result2 = m_update.GetLatestVersionInfo(version,
+            string softResult = m_update.GetLatestVersionInfo(version,
                  UpdateType.Software, ref isNetAccessible);
             if (isNetAccessible)
             {
@@ -350,10 +350,10 @@ namespace ZenneVio.KidCool.MiddleWare
                 {
                     XmlDocument doc = new XmlDocument();
                     doc.XmlResolver = null;
-                    doc.LoadXml("<?xml version=\"1.0\" encoding=\"utf-8\"?>" + result2);
+                    doc.LoadXml("<?xml version=\"1.0\" encoding=\"utf-8\"?>" + softResult);
                     XmlNode versionNode = doc.SelectSingleNode("//Update");
                     softDownloadLink = versionNode.Attributes["URL"].Value;
-                    softVersion = versionNode.Attributes["Checksum"].Value;
+                    softChecksum = versionNode.Attributes["Checksum"].Value;
 
                 }
                 catch
@@ -392,7 +392,7 @@ namespace ZenneVio.KidCool.MiddleWare
                 {
                     UpdateProcess up = new UpdateProcess(firmwareDownloadLink,
                           softDownloadLink,
-                      firmwareVersion, softVersion);
+                      firmwareChecksum, softChecksum);
                     up.ShowDialog();
                     if (up.SetUpNow)
                     {
