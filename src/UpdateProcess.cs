@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using System.Windows.Forms;
 using ZenneVio.KidCool.Utils;
 using ZenneVio.KidCool.ImageLib;
@@ -197,8 +196,7 @@ namespace ZenneVio.KidCool.MiddleWare
             catch
             {
                 labInfo.Text = Resources.Strings.UpdateFirmwareFail;
-                StringBuilder builder = new StringBuilder(256);
-                Trace.Error("Fail to update firmware" + builder.ToString());
+                Trace.Error("Fail to update firmware");
                 code = UpdateCode.Error;
             }
             finally
@@ -269,7 +267,6 @@ namespace ZenneVio.KidCool.MiddleWare
                 {
                     throw new InvalidDataException("Checksum mismatch: " + sw_file_path);
                 }
-                FileInfo fi = new FileInfo(sw_file_path);
                 try
                 {
                     System.Diagnostics.Process.Start(sw_file_path);     
